@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: Sprite.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) => new Sprite { texture = texture, rect = rect };
+    }
+}
