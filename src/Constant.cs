@@ -155,6 +155,13 @@ public class Constant {
 
     public static int TIME_TO_REWIND_A_LIFE = 150;
 
+    /// <summary>
+    /// World's best taps per second for each challenge; a better own best is shown instead.
+    /// </summary>
+    public static float BEGINNER_WORLD_RECORD = 9.125f;
+    public static float SKILLED_WORLD_RECORD = 10.250f;
+    public static float MASTER_WORLD_RECORD = 11.375f;
+
     #region Scroll view config
     public static float SCROLL_EFFECT_CD_ROTATION = 180;
     public static float SCROLL_EFFECT_CD_SCALE = 2;

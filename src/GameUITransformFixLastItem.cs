@@ -7,7 +7,7 @@ public class GameUITransformFixLastItem : MonoBehaviour {
 	/// <summary>
 	/// Padding is added below the last item when sizing this container's height.
 	/// </summary>
-	public void SetLastItem(RectTransform rectTransform, float padding)
+	public void SetLastItem(RectTransform rectTransform, float padding = 0)
 	{
 		LastTransform = rectTransform;
 		EndPadding = padding;

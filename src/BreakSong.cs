@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the end of the song.
+/// </summary>
+public class BreakSong : Break
+{
+}

@@ -1,0 +1,5 @@
+public enum LevelAwardType
+{
+	Music,
+	Song
+}

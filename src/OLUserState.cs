@@ -1,0 +1,8 @@
+public enum OLUserState
+{
+	Unknown,
+	Waiting,
+	Playing,
+	Lose,
+	Win
+}
