@@ -1,0 +1,9 @@
+/// <summary>
+/// How a rewarded video ended; only Finished earns the reward.
+/// </summary>
+public enum VideoAdResult
+{
+    Finished,
+    Skipped,
+    Failed
+}
