@@ -136,7 +136,8 @@ public static class Scenes
         { "GameUIVideoWatch", new float[] { 680, 160 } }, { "GameUIAwardToday", new float[] { 680, 160 } },
         { "GameUIRateUs", new float[] { 680, 160 } }, { "GameUIFBLogin", new float[] { 680, 160 } },
         { "GameUIFBInvite", new float[] { 680, 160 } }, { "GameUIVipService", new float[] { 680, 160 } },
-        { "GameUIAlbumSlot", new float[] { 680, 160 } }, { "AlbumSlot", new float[] { 680, 160 } } };
+        { "GameUIAlbumSlot", new float[] { 680, 160 } }, { "AlbumSlot", new float[] { 680, 160 } },
+        { "ExpBarCoreImage", new float[] { 4, 20 } } };
     static readonly HashSet<string> FullScreen = new HashSet<string> { "GameUIHome", "GameUIMusic", "GameUISetting",
         "GameUIHall", "GameUIShop", "GameUILevel", "GameUILevelUp", "GameUIOLRoom", "SongPlayerPanel", "GameUILanguagePanel",
         "OverPanel", "ChallengeOverPanel", "BattleLoseOverPanel", "BattleWinOverPanel", "DialogPopup", "PromotionPopup",
