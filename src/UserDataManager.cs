@@ -393,27 +393,27 @@ public class UserDataManager : Singleton<UserDataManager>
 
 	public bool UserPlayBeginnerChallenge(float tps)
 	{
-		if (tps <= user.BestBeginnerChallenge)
-			return false;
-		user.BestBeginnerChallenge = tps;
-		SaveUserData();
-		return true;
+		return PlayChallenge(ref user.BestBeginnerChallenge, tps);
 	}
 
 	public bool UserPlaySkilledChallenge(float tps)
 	{
-		if (tps <= user.BestSkilledChallenge)
-			return false;
-		user.BestSkilledChallenge = tps;
-		SaveUserData();
-		return true;
+		return PlayChallenge(ref user.BestSkilledChallenge, tps);
 	}
 
 	public bool UserPlayMasterChallenge(float tps)
 	{
-		if (tps <= user.BestMasterChallenge)
+		return PlayChallenge(ref user.BestMasterChallenge, tps);
+	}
+
+	/// <summary>
+	/// Keeps the best taps per second; true only when it was beaten.
+	/// </summary>
+	bool PlayChallenge(ref float best, float tps)
+	{
+		if (tps <= best)
 			return false;
-		user.BestMasterChallenge = tps;
+		best = tps;
 		SaveUserData();
 		return true;
 	}
