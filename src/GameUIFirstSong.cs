@@ -113,12 +113,14 @@ public class GameUIFirstSong : MonoBehaviour
     }
 
     /// <summary>
-    /// CurrentSong is set only after the 0.5 s wait, so a click before then finds it null.
+    /// A click before the 0.5 s wait is over cancels the demo song, which has not started yet.
     /// </summary>
     public void OnPlayClick()
     {
         // . Play Mode.
-        CurrentSong.Stop();
+        StopAllCoroutines();
+        if (CurrentSong != null)
+            CurrentSong.Stop();
         Playfield.SONGID = Constant.DEFAULT_SONG_ID;
         Playfield.GAMEMODE = GameMode.PlayMode;
         NFader.DoFade_PlayScene_PlayMode();

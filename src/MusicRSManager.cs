@@ -65,9 +65,9 @@ public class MusicRSManager : Singleton<MusicRSManager>
 
         foreach (var songAsset in allPlayDatas)
         {
-            // A sheet that fails to parse gives null here, so the next line throws for it.
+            // A sheet that fails to parse gives null here and is reported like an invalid one.
             var song = ParsedSongByTextAsset(songAsset);
-            if (!song.CheckValidate())
+            if (song == null || !song.CheckValidate())
             {
                 Debug.Log("Song failed: " + songAsset.name);
             }

@@ -125,5 +125,19 @@ public class SongTests
         });
         Assert.Contains(lines, l => l.Contains("Finding lost song"));
         Assert.DoesNotContain(lines, l => l.Contains("failed") || l.Contains("unvalid") || l.Contains("HEHE") || l.Contains("wrong"));
+
+        // A sheet that is not JSON at all, sorted first, is reported and the later sheets are still checked.
+        string bad = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Sheets", "0 not json.json");
+        System.IO.File.WriteAllText(bad, "not a sheet");
+        try
+        {
+            lines = Harness.Frames(0, () => Singleton<MusicRSManager>.Instance.FindInvalidSong());
+        }
+        finally
+        {
+            System.IO.File.Delete(bad);
+        }
+        Assert.Equal(new[] { "Finding invalid song:", "Song failed: 0 not json", "-----------------------" },
+            lines.Where(l => !l.Contains("Something wrong, data invalid")).Select(l => l.Substring(12)));
     }
 }

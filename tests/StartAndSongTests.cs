@@ -72,6 +72,10 @@ public class StartAndSongTests : IDisposable
         Assert.NotNull(Play.Find<Playfield_PlayMode>());
         Assert.Equal(Constant.DEFAULT_SONG_ID, Playfield.SONGID);
         Assert.Equal(GameMode.PlayMode, Playfield.GAMEMODE);
+
+        Play.Run("load GameUIFirstSong", "wait 0.2", "click GameUIFirstSong.OnPlayClick");   // before the song starts
+        Assert.Empty(Notes(Play.Run("wait 1.5"), null));
+        Assert.NotNull(Play.Find<Playfield_PlayMode>());
     }
 
     [Fact]

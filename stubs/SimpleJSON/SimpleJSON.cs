@@ -7,7 +7,12 @@ namespace SimpleJSON
 {
     public static class JSON
     {
-        public static JSONNode Parse(string aJSON) => JSONNode.Wrap(JsonNode.Parse(aJSON));
+        // Text that is not JSON gives null.
+        public static JSONNode Parse(string aJSON)
+        {
+            try { return JSONNode.Wrap(JsonNode.Parse(aJSON)); }
+            catch (System.Text.Json.JsonException) { return null; }
+        }
     }
 
     public class JSONNode
