@@ -111,24 +111,29 @@ public class Commands
             Out.WriteLine("Refused: no active EventSystem");
             return;
         }
+        // "Name#N" or "Type#N.Method": the N-th active one, in the order dump lists them.
+        var nth = System.Text.RegularExpressions.Regex.Match(target, @"#(\d+)(?=\.|$)");
+        int skip = nth.Success ? int.Parse(nth.Groups[1].Value) - 1 : 0;
+        string shown = target;
+        target = nth.Success ? target.Remove(nth.Index, nth.Length) : target;
         int dot = target.LastIndexOf('.');
         Type type = dot < 0 ? null : typeof(Playfield).Assembly.GetTypes().FirstOrDefault(t => t.Name == target.Substring(0, dot));
         if (type == null)
         {
-            var go = GameObject.Find(target);
+            var go = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == target).Skip(skip).Select(t => t.gameObject).FirstOrDefault();
             var button = go == null ? null : go.GetComponent<Button>();
             if (button == null)
-                Out.WriteLine("No active button named " + target);
+                Out.WriteLine("No active button named " + shown);
             else
                 button.onClick.Invoke();
             return;
         }
-        var component = UnityEngine.Object.FindObjectOfType(type);
+        var component = UnityEngine.Object.FindObjectsOfType(type).Skip(skip).FirstOrDefault();
         var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (arg == null ? 0 : 1));
         if (component == null || method == null)
         {
-            Out.WriteLine("No active " + type.Name + " with a handler " + target.Substring(dot + 1) + (arg == null ? "()" : "(arg)"));
+            Out.WriteLine("No active " + shown.Substring(0, shown.LastIndexOf('.')) + " with a handler " + target.Substring(dot + 1) + (arg == null ? "()" : "(arg)"));
             return;
         }
         object[] args = null;

@@ -65,7 +65,8 @@ public static class Scenes
         { "RestTileModel", typeof(PianoRestTile) }, { "ParaBreakModel", typeof(BreakPara) },
         { "SongBreakModel", typeof(BreakSong) }, { "BreakFunctionModel", typeof(BreakFunction) },
         { "PopupPromotePrototype", typeof(PromotionPopup) }, { "PrototypeObject", typeof(ParticleSystem) },
-        { "GameUIMusic.ScrollView", typeof(GameUIMusicItem) }, { "TPlaylistMenu.ScrollView", typeof(TPlaylistItem) } };
+        { "GameUIMusic.ScrollView", typeof(GameUIMusicItem) }, { "TPlaylistMenu.ScrollView", typeof(TPlaylistItem) },
+        { "ElementFacebookLogin", typeof(GameUIFBLogin) }, { "ElementFacebookInvite", typeof(GameUIFBInvite) } };
 
     // Extra components ("+Type"; "~Image": a transparent raycast target) and named children ("Name" or
     // "Name:Type"), by type or by "Type.Field". Sound and gift tiles catch touches on their padding too.
@@ -114,7 +115,7 @@ public static class Scenes
         { "GameUIHome.ScrollContent", "ScrollRect" }, { "GameUILevel.FirstElementStick", "ScrollContent" },
         { "GameUILevelUp.FirstElementStick", "ScrollContent" }, { "Playfield_PlayMode.StartSpace", "NodeContainer" },
         { "Playfield_ChallengeMode.StartSpace", "NodeContainer" }, { "Playfield_BattleMode.StartSpace", "NodeContainer" },
-        { "TPlaylistMenu.ScrollView", "MenuPanel" } };
+        { "TPlaylistMenu.ScrollView", "MenuPanel" }, { "GameUIMusicItem.BuyType", "BuyButton" }, { "GameUIMusicItem.BuyPrice", "BuyButton" } };
 
     // Element counts of arrays and lists (arrays default to 2, lists to none).
     static readonly Dictionary<string, int> Counts = new Dictionary<string, int> {
@@ -144,6 +145,8 @@ public static class Scenes
         "TPlayPanel", "Content", "NodeContainer", "PopupContainer", "MenuPanel", "ScrollView", "ScrollRect", "ScrollContent", "TouchArea" };
 
     static readonly HashSet<string> Inactive = new HashSet<string> { "TSongNode_GScore.SubnodePrototype" };
+    // Objects whose named children start at scale 0, for the code to grow.
+    static readonly HashSet<string> Shrunk = new HashSet<string> { "OverPanel.Stars" };
 
     // ---- The generator ----
 
@@ -276,6 +279,8 @@ public static class Scenes
             var child = Child(go.transform, parts[0]);
             var type = parts.Length > 1 ? FindType(parts[1]) : typeof(RectTransform);
             Layouted(child, type, "", parts[0]);
+            if (Shrunk.Contains(key))
+                child.transform.localScale = Vector3.zero;
             if (parts.Length > 1)
                 Build(child, type, go.name + "." + parts[0]);
         }

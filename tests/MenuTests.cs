@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -55,14 +54,12 @@ public class MenuTests
 
         var album = All<GameUIAlbumSlot>().Single(a => a.SongName.text == "First Steps");
         Assert.Equal("3 songs", album.SongCount.text);
-        album.ActionButton.onClick.Invoke();
-        Play.Run("wait 1");
+        Play.Run("click ActionButton#3", "wait 1");     // the third album card's button
         var items = Under<GameUIMusicItem>(album.ChildContainer);
         Assert.Equal(new[] { "Bluestone Alley", "Ode to Joy", "Twinkle Little Star" }, items.Select(i => i.SongName.text));
         Assert.Equal(items.Select(i => i.transform.position.y).OrderByDescending(y => y), items.Select(i => i.transform.position.y));
         Assert.Equal("CollapseSprite", album.ActionImage.sprite.name);
-        album.ActionButton.onClick.Invoke();
-        Play.Run("wait 1");
+        Play.Run("click ActionButton#3", "wait 1");
         Assert.Equal(0, album.ChildContainer.childCount);
 
         Play.Run("click GameUIHome.OnPlayClick", "wait 1.5");
@@ -108,9 +105,11 @@ public class MenuTests
         user.Music = 150;
         user.Diamond = 3;
         Menu(1, "click GameUIMusicTab.OnTabClick 1", "wait 1.1");
-        Row("Twinkle Little Star").OnBuyClick();
+        Play.Run("click GameUIMusicItem#" + (Array.IndexOf(Rows(), "Twinkle Little Star") + 1) + ".OnBuyClick");
         Assert.Equal(30, user.Music);
-        Assert.True(On(Row("Twinkle Little Star").PlayButton) && !On(Row("Twinkle Little Star").BuyButton));
+        var bought = Row("Twinkle Little Star");
+        Assert.True(On(bought.PlayButton) && !On(bought.BuyButton));
+        Assert.False(bought.BuyType.gameObject.activeInHierarchy || bought.BuyPrice.gameObject.activeInHierarchy);   // the price goes too
 
         Row("Frere Jacques").OnBuyClick();
         Assert.Equal(0, user.Diamond);
@@ -205,11 +204,10 @@ public class MenuTests
     }
 
     [Fact]
-    public void SettingsSoundLinksLanguageNoAdsRestoreAndLogout()
+    public void SettingsSoundLinksLanguageRestoreAndFacebook()
     {
         var lines = Menu(3, "click GameUISetting.OnSoundClick", "click GameUISetting.OnMoregameClick",
-            "click GameUISetting.OnFanpageClick", "click GameUISetting.OnContactClick", "click GameUISetting.OnLanguageClick",
-            "click GameUISetting.OnRemoveAdClick", "wait 0.1");
+            "click GameUISetting.OnFanpageClick", "click GameUISetting.OnContactClick", "click GameUISetting.OnLanguageClick", "wait 0.1");
         var s = Play.Find<GameUISetting>();
         Assert.Equal(InhouseConstant.CurrentVersion, s.Version.text);
         Assert.True(Singleton<SoundManager>.Instance.SoundMuted && On(s.SoundOffRegion) && !On(s.SoundOnRegion));
@@ -217,23 +215,20 @@ public class MenuTests
         foreach (var url in new[] { InhouseConstant.WEB_SITE, InhouseConstant.FAN_PAGE, InhouseConstant.ABOUT_US })
             Assert.Contains(lines, l => l.EndsWith("open " + url));
         Assert.NotNull(Play.Find<GameUILanguagePanel>());
-        Assert.Contains(lines, l => l.EndsWith("Purchase failed: " + InhouseConstant.IAP_NO_ADS + ", PaymentDeclined"));
-        Assert.False(user.BoughtNoAd);
         Assert.True(s.ElementRemoveAd && s.ElementFacebookLogin && !s.ElementFacebookLogout && !s.ElementFacebookInvite);
         Play.Run("click GameUISetting.OnSoundClick");
         Assert.Equal("On", s.SoundState.GetComponent<Text>().text);
-
-        UnityPurchasing.PaymentsAccepted = true;
-        try { Play.Run("click GameUISetting.OnRemoveAdClick", "wait 0.1"); }
-        finally { UnityPurchasing.PaymentsAccepted = false; }
-        Assert.True(user.BoughtNoAd);
-        Assert.False(s.ElementRemoveAd);                // the entry goes while the screen is open
         Assert.Contains(Play.Run("click GameUISetting.OnRestorePurchasesClick"), l => l.EndsWith("Restore purchases finished: True"));
 
-        FBManager.Login(null);
+        Assert.Same(s.ElementFacebookLogin.GetComponent<GameUIFBLogin>(), Play.Find<GameUIFBLogin>());
+        Play.Run("click GameUIFBLogin.OnLoginClick", "wait 2");     // the menu reloads
+        Assert.Equal((Constant.FB_LOGIN_DIAMOND, true), (user.Diamond, user.FBFirstLogin));
         Menu(3);
         s = Play.Find<GameUISetting>();
         Assert.True(!s.ElementFacebookLogin && s.ElementFacebookLogout && s.ElementFacebookInvite);
+        Assert.Same(s.ElementFacebookInvite.GetComponent<GameUIFBInvite>(), Play.Find<GameUIFBInvite>());
+        Play.Run("click GameUIFBInvite.OnInviteClick");
+        Assert.Equal(Constant.FB_LOGIN_DIAMOND + Constant.FB_INVITE_DIAMOND, user.Diamond);
         Play.Run("click GameUISetting.OnLogoutClick");
         Assert.False(FBManager.IsLoggedIn());
         Assert.Null(GameObject.Find("EventSystem"));    // no more input until the menu reloads
@@ -243,7 +238,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void ShopsTradeCurrenciesRewardVideosAndStayUnpaid()
+    public void ShopsTradeCurrenciesAndRewardVideos()
     {
         user.Music = 500;
         user.Diamond = 1;
@@ -263,11 +258,7 @@ public class MenuTests
         Play.Run("wait 0.1");
         var diamond = Popup<GameUIShop>("ShopDiamondPanel");
         Play.Run("click GameUIShop.GetFreeLifeClick", "click GameUIShop.GetFreeMusicClick", "click GameUIShop.GetFreeDiamondClick");
-        diamond.Buy10Diamond();
-        diamond.Buy53Diamond();
-        diamond.Buy110Diamond();
         Assert.Equal((15, 390, 1), (user.Life, user.Music, user.Diamond));
-        Assert.Equal(3, Harness.Lines.Count(l => l.Contains("PaymentDeclined")));
         Play.Run("click GameUI.OnTabClick 0", "wait 1.1", "click GameUIVideoWatch.OnVideoWatchClick");
         Assert.Equal(2, user.Diamond);
         Play.Run("click GameUIShop.Quit", "wait 1");

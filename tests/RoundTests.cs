@@ -116,6 +116,7 @@ public class RoundTests : IDisposable
         Assert.Equal(("36", "Best score: 36"), (Text(shown, "Score"), Text(shown, "BestScore")));
         Assert.Equal(2, user.SongRecords[0].PlayedLevel);
         Assert.Equal(2, Count(lines, "Audio/Sounds/PassPageOne 0.5"));   // two stars: two paragraphs done
+        Assert.Equal(new[] { 1f, 1f, 0f }, Play.Find<OverPanel>().Stars.Select(s => s.transform.FindChild("Core").localScale.x));
         Assert.Equal((2, 127 + (int)exp - 128), (user.Level, user.Exp));
         Assert.Equal("2", Play.Find<GameUILevelUp>().UserLevel.text);
 

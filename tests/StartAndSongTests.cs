@@ -127,11 +127,11 @@ public class StartAndSongTests : IDisposable
         Assert.Null(Play.Find<TPlayPanel>());    // the song's end closes the view
         Assert.True(menu.MenuPanel.gameObject.activeSelf);
 
-        Play.Run("click TPlaylistItem.OnListenClick", "wait 0.1");
+        Play.Run("click TPlaylistItem#2.OnListenClick", "wait 0.1");     // the second song
         Assert.NotNull(Play.Find<SongPlayerPanel>());
-        Play.Run("click TPlaylistItem.OnPlayClick", "wait 1.5");
+        Play.Run("click TPlaylistItem#2.OnPlayClick", "wait 1.5");
         Assert.NotNull(Play.Find<Playfield_PlayMode>());
-        Assert.Equal(items[0].SongID, Playfield.SONGID);
+        Assert.Equal(items[1].SongID, Playfield.SONGID);
     }
 
     [Fact]
