@@ -35,6 +35,8 @@ public class InhouseSDK : Singleton<InhouseSDK>
         inited = true;
 
         settings = JsonUtility.FromJson<Settings>(Resources.Load<TextAsset>("Data/inhouse").text);
+        // The promotion icon ships with the game; its path in the settings is relative to the data folder.
+        settings.SavedPromotionInfo.PromotionCachedIconUrl = Application.dataPath + "/" + settings.SavedPromotionInfo.PromotionCachedIconUrl;
 
         AdmobManager.SharedAdmobManager().LoadInterstitialAd(InhouseConstant.ADMOB_INTERSTITIAL_ID);
         AppLovinManager.SharedAppLovinManager().LoadInterstitialAd();

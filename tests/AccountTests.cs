@@ -30,6 +30,7 @@ public class AccountTests : IDisposable
 
     static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
     static bool Shown(string name) => GameObject.Find(name) != null;
+    static void Icon(GameUIPromotion p) => Assert.Equal((100, 100), (p.CoreIcon.sprite.texture.width, p.CoreIcon.sprite.texture.height));   // the shipped blank icon
     static void PromotionNotShownThisRun() => typeof(GameUI).GetField("FIRST_PROMOTION", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 
     [Fact]
@@ -140,6 +141,7 @@ public class AccountTests : IDisposable
         Assert.Single(lines, l => l.Contains("Admob: interstitial " + InhouseConstant.ADMOB_INTERSTITIAL_ID + " shown"));
         Assert.Equal(0, PlayerPrefs.GetInt("InterstitalAdCount"));
         Assert.NotNull(Play.Find<OverPanel>());            // the round's panel after the ad
+        Icon(Play.Find<OverPanel>().ThePromotion);
         Assert.Equal(1f, Time.timeScale);
 
         lines = Play.Run("click OverPanel.OnFreeDiamondClick");
@@ -153,6 +155,9 @@ public class AccountTests : IDisposable
         Assert.Contains(lines, l => l.EndsWith("Show Promotion"));
         var popup = Play.Find<PromotionPopup>();
         Assert.Equal((popup.transform.parent, info.PromotionAppTextEN), (Play.Find<GameUI>().PopupContainer.transform, popup.CoreText.text));
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GameUIPromotion>().Length);   // the popup and the home card
+        Assert.All(UnityEngine.Object.FindObjectsOfType<GameUIPromotion>(), Icon);
+        Assert.DoesNotContain(lines, l => l.Contains("Not found image"));
         Play.Run("click PromotionPopup.OnCloseClick", "wait 0.1");
         Assert.Null(Play.Find<PromotionPopup>());
         lines = Play.Run("click GameUIPromotion.OnShowPromotionClick");     // the card on the home tab

@@ -19,6 +19,8 @@ namespace UnityEngine
                 return path;
             }
         }
+        // The game's data folder: Resources/ sits in it, as it does in Assets/ in the editor.
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static void OpenURL(string url) => Host.Print("open " + url);
         public static void LoadLevel(string name) => Host.pendingScene = name;
     }
