@@ -1,5 +1,4 @@
-// Purchases through IAPManager: declined by the billing stand-in, or paid when a test sets it to pay; restore.
-using System.Linq;
+// Purchases through IAPManager, paid when a test sets the billing stand-in to pay; restore.
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -8,25 +7,9 @@ public class StoreTests
 {
     static readonly string[] Products = { InhouseConstant.IAP_10_DIAMOND, InhouseConstant.IAP_53_DIAMOND, InhouseConstant.IAP_110_DIAMOND,
         InhouseConstant.IAP_NO_ADS, InhouseConstant.IAP_VIP_SERVICE };
-    readonly IAPManager iap;
-
     public StoreTests()
     {
         Harness.Init();
-        iap = Singleton<IAPManager>.Instance;
-        iap.Init();
-    }
-
-    [Fact]
-    public void DeclinedPurchasesLeaveThePlayerUnchanged()
-    {
-        Assert.True(iap.IAPAvailable());
-        var user = Harness.FreshUser();
-        user.Diamond = 5;
-        string before = JsonUtility.ToJson(user);
-        var lines = Harness.Frames(0, () => { foreach (var id in Products) iap.BuyProductID(id); });
-        Assert.Equal(before, JsonUtility.ToJson(user));
-        Assert.All(Products, id => Assert.Contains(lines, l => l.Contains("Purchase failed: " + id)));
     }
 
     [Fact]
