@@ -113,8 +113,10 @@ public class GameEffect : SingletonMono<GameEffect> {
   }
 
   private void Bump(float scale) {
-    // Kills any running bump, completing it, and resets scale so bumps never stack.
+    // Kills any running bump, completing it, then the scale tweens it made on the transform, and
+    // resets scale so bumps never stack.
     DOTween.Kill(TopLabel, true);
+    TopLabel.transform.DOKill();
     TopLabel.transform.localScale = new Vector3(1, 1, 1);
 
     float scoreEffectBaseSpeed = Constant.TOP_LABEL_BASE_SPEED;

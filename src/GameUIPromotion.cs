@@ -12,6 +12,7 @@ public class GameUIPromotion : MonoBehaviour, NILanguageSub
     public Image CoreIcon;
     public Text CoreText;
     private PromotionInfo TargetPromotionInfo;
+    private bool ShortText;
 
     // Use this for initialization
     void Start()
@@ -29,7 +30,9 @@ public class GameUIPromotion : MonoBehaviour, NILanguageSub
 
     public void OnLanguageChanged(NLanguage language)
     {
-        CoreText.text = PromotionAppTextWithLanguage();
+        // The short text is the app's name, the same in every language.
+        if (!ShortText)
+            CoreText.text = PromotionAppTextWithLanguage();
     }
 
     // Update is called once per frame
@@ -66,6 +69,7 @@ public class GameUIPromotion : MonoBehaviour, NILanguageSub
             return;
         }
         TargetPromotionInfo = info;
+        ShortText = shortText;
         if (info != null && info.IsAvailable)
         {
             if (shortText)

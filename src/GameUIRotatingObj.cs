@@ -10,6 +10,6 @@ public class GameUIRotatingObj : MonoBehaviour
         transform.localRotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f));
         // Speed is in degrees per second. At 90, one full clockwise turn takes 4 seconds, looping
         // forever.
-        transform.DORotate(new Vector3(0, 0, -360.0f), 360.0f / Speed, RotateMode.LocalAxisAdd).SetLoops(-1);
+        transform.DORotate(new Vector3(0, 0, -360.0f), 360.0f / Speed, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1);
     }
 }

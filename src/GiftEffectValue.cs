@@ -43,7 +43,7 @@ public class GiftEffectValue : MonoBehaviour {
 
     Value.text = value.ToString();
 
-    // Kills the previous sequence so a new gift restarts the pop and the hide timer.
+    // Kills the previous sequence and its fades so a new gift restarts the pop and the hide timer.
     DOTween.Kill(this);
     transform.localScale = new Vector3(1, 1, 1);
     gameObject.SetActive(true);
@@ -58,8 +58,8 @@ public class GiftEffectValue : MonoBehaviour {
     seq.Append(transform.DOScale(1f, Constant.TOP_LABEL_BASE_SPEED));
     seq.AppendInterval(Constant.TOP_LABEL_BASE_SPEED * 20);
     seq.AppendCallback(() => {
-      Icon.DOFade(0, Constant.TOP_LABEL_BASE_SPEED * 2);
-      Value.DOFade(0, Constant.TOP_LABEL_BASE_SPEED * 2);
+      Icon.DOFade(0, Constant.TOP_LABEL_BASE_SPEED * 2).SetId(this);
+      Value.DOFade(0, Constant.TOP_LABEL_BASE_SPEED * 2).SetId(this);
     });
     seq.AppendInterval(Constant.TOP_LABEL_BASE_SPEED * 2);
     seq.AppendCallback(() => {

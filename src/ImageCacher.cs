@@ -35,7 +35,8 @@ public class ImageCacher : MonoBehaviour
 
 	/// <summary>
 	/// A null or empty URL is ignored and the previous state kept. The cache is tried first, and a
-	/// download follows on a miss or when UpdateWhenCached is set.
+	/// download follows on a miss or when UpdateWhenCached is set. Loads of an earlier URL still
+	/// running are stopped, so they neither show nor cache their image under this URL's name.
 	/// </summary>
 	public void SetURL(string URL, bool UpdateWhenCached)
 	{
@@ -45,6 +46,7 @@ public class ImageCacher : MonoBehaviour
 			return;
 		}
 
+		StopAllCoroutines();
 		this.URL = URL;
 		MD5_FILE_NAME = GetMd5Hash(URL) + ".png";
 		UPDATE_WHEN_CACHED = UpdateWhenCached;
@@ -105,7 +107,9 @@ public class ImageCacher : MonoBehaviour
 			{
 				Debug.Log("APPLY IMAGE FROM DOWNLOADING");
 				
-				GetComponent<Image>().sprite = Sprite.Create(request.texture, new Rect(0f, 0f, ((float) request.texture.width), ((float) request.texture.height)), new Vector2(0.5f,0.5f));
+				// Each read of request.texture makes a new texture, so it is read once.
+				Texture2D texture = request.texture;
+				GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0f, 0f, ((float) texture.width), ((float) texture.height)), new Vector2(0.5f,0.5f));
 
 				try
 				{
@@ -147,7 +151,8 @@ public class ImageCacher : MonoBehaviour
 			{
 				Debug.Log("APPLY IMAGE FROM GETTING IN CACHE");
 
-				GetComponent<Image>().sprite = Sprite.Create(request.texture, new Rect(0, 0, request.texture.width, request.texture.height), new Vector2(0.5f, 0.5f));
+				Texture2D texture = request.texture;
+				GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 				// The cached image shows at once, then the download replaces it and rewrites the
 				// cache file.
 				if (UPDATE_WHEN_CACHED)

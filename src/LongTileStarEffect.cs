@@ -27,7 +27,7 @@ public class LongTileStarEffect : MonoBehaviour {
 
     /// <summary>
     /// Timeline with S = STAR_EFFECT_BASE_SPEED: ring grows and fades over 2S, core grows over S,
-    /// holds to 1.5S, shrinks over S from 1.5S; both images are destroyed at 2S.
+    /// holds to 1.5S, shrinks over S from 1.5S; both images are destroyed at 2.5S.
     /// </summary>
     void Bump()
     {
@@ -51,8 +51,8 @@ public class LongTileStarEffect : MonoBehaviour {
             CoreImage.DOFade(0f, Constant.STAR_EFFECT_BASE_SPEED);
         });
         
-        // Waits only 0.5S, so destruction at 2S lands just as the shrink finishes.
-        seq.AppendInterval(Constant.STAR_EFFECT_BASE_SPEED * .5f);
+        // Waits S, so destruction at 2.5S lands just as the shrink finishes.
+        seq.AppendInterval(Constant.STAR_EFFECT_BASE_SPEED * 1f);
         
         seq.AppendCallback(() =>
         {

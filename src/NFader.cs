@@ -90,12 +90,13 @@ public class NFader : MonoBehaviour {
 		Color col				= new Color(0.0f, 0.0f, 0.0f, Alpha);
 
 		// A one pixel texture holding the current black alpha is built each OnGUI call to cover
-		// the screen.
+		// the screen, and destroyed once drawn.
 		Texture2D tex			= new Texture2D(1, 1);
 		tex.SetPixel(0, 0, col);
 		tex.Apply();
 
 		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), tex);
+		Destroy(tex);
 
 
 		if(!IsFadeIn)

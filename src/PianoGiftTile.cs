@@ -33,7 +33,8 @@ public class PianoGiftTile : PianoTile {
 
 	/// <summary>
 	/// Does its own hit test on press start; on touch devices each new touch inside the rect
-	/// triggers, so several fingers in one frame can call OnPointerDown more than once.
+	/// triggers, so several fingers in one frame can call OnPointerDown, which acts only while the
+	/// tile is still shown.
 	/// </summary>
 	void Update () {
         if (GMath.IsTouchPlatform())
@@ -93,7 +94,7 @@ public class PianoGiftTile : PianoTile {
 
     public void OnPointerDown()
     {
-        if (!UserInteractive)
+        if (!UserInteractive || !gameObject.activeSelf)
             return;
         Active();
     }

@@ -32,7 +32,8 @@ public class Song
     }
 
     /// <summary>
-    /// Returns null on null input or on any exception while parsing, so callers must check null.
+    /// Returns null on null input, on a paragraph that fails to parse or on any exception while
+    /// parsing, so callers must check null.
     /// </summary>
     public static Song ParsedFromData(JSONNode source)
     {
@@ -53,7 +54,11 @@ public class Song
             JSONArray paragrahs = source["musics"].AsArray;
             foreach (JSONNode prgh in paragrahs)
             {
-                output.Paragraphs.Add(SongParagraph.ParsedFromData(prgh));
+                // A paragraph that fails to parse fails the whole song.
+                SongParagraph paragraph = SongParagraph.ParsedFromData(prgh);
+                if (paragraph == null)
+                    return null;
+                output.Paragraphs.Add(paragraph);
             }
 
             return output;
@@ -108,15 +113,13 @@ public class Song
                 {
                     foreach (var score in bar.BarScores)
                     {
-                        // A null score is logged but then dereferenced on the next check, so it
-                        // throws rather than returning false.
+                        // A score that failed to parse is null: it fails the check and is not read.
                         if (score == null)
                         {
                             Debug.LogWarning("Score node null");
                             validate = false;
                         }
-
-                        if (!SongParser.IsScoreNodeValidated(score.CoreNode))
+                        else if (!SongParser.IsScoreNodeValidated(score.CoreNode))
                         {
                             Debug.LogWarning("Score node unvalid: " + score.CoreNode);
                             validate = false;
@@ -136,8 +139,7 @@ public class Song
                             Debug.LogWarning("Score node null");
                             validate = false;
                         }
-
-                        if (!SongParser.IsScoreNodeValidated(score.CoreNode))
+                        else if (!SongParser.IsScoreNodeValidated(score.CoreNode))
                         {
                             Debug.LogWarning("Score node unvalid: " + score.CoreNode);
                             validate = false;
@@ -157,8 +159,7 @@ public class Song
                             Debug.LogWarning("Score node null");
                             validate = false;
                         }
-
-                        if (!SongParser.IsScoreNodeValidated(score.CoreNode))
+                        else if (!SongParser.IsScoreNodeValidated(score.CoreNode))
                         {
                             Debug.LogWarning("Score node unvalid: " + score.CoreNode);
                             validate = false;
@@ -178,8 +179,7 @@ public class Song
                             Debug.LogWarning("Score node null");
                             validate = false;
                         }
-
-                        if (!SongParser.IsScoreNodeValidated(score.CoreNode))
+                        else if (!SongParser.IsScoreNodeValidated(score.CoreNode))
                         {
                             Debug.LogWarning("Score node unvalid: " + score.CoreNode);
                             validate = false;
@@ -324,11 +324,14 @@ public class SongParagraph
     }
 
     /// <summary>
-    /// Paragraph length is the main line's length; sub lines are assumed to fit within it.
+    /// Paragraph length is the main line's length, 0 without one; sub lines are assumed to fit
+    /// within it.
     /// </summary>
     public float Length()
     {
         float length = 0;
+        if (MainLine == null)
+            return length;
         foreach (var bar in MainLine.SongBars)
         {
             length += bar.Length();

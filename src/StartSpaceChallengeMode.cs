@@ -33,6 +33,8 @@ public class StartSpaceChallengeMode : MonoBehaviour
 			Music.SetMultiLanguageKeyAndValues("Music: {0}", song.SongName);
 		}
 
+		YourBest.gameObject.SetActive(true);
+		WorldBest.gameObject.SetActive(true);
 		if (mode == GameMode.BeginnerMode)
 		{
 			YourBest.GetComponent<NMultiLanguageUIText>().SetMultiLanguageKeyAndValues("Your Best", Singleton<UserDataManager>.Instance.User.BestBeginnerChallenge.ToString(Constant.CHAlLENGE_FLOAT_FORMAT));

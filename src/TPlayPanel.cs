@@ -578,11 +578,14 @@ public class TPlayPanel : SingletonMono<Playfield>
 
 	public void Quit()
 	{
-		// Destroy takes effect at frame end, so the callback below still runs.
+		// Destroy takes effect at frame end, so the callback below still runs. It is cleared, so the
+		// second end-of-song breaker (SetupGScore makes one too) passing in the same frame does not
+		// run it again.
 		Destroy(this.gameObject);
 
 		if (FinishCallback != null)
 			FinishCallback();
+		FinishCallback = null;
 	}
 
 	public void GetLongPressEffectAtScreenPos(Vector2 screenPos)

@@ -229,6 +229,20 @@ public class AccountTests : IDisposable
         Assert.Contains(lines, l => l.EndsWith("DOWNLOAD IMAGE FAILED"));   // the refresh fails; the cached one stays
         var sprite = Play.Find<GameUIHome>().CoreIcon.GetComponent<Image>().sprite;
         Assert.Equal((120, 100), (sprite.texture.width, sprite.texture.height));
+
+        // A new address while the last one's download is on its way: the old image is neither shown
+        // nor cached under the new address, whose cached copy shows.
+        var cacher = Play.Find<GameUIHome>().CoreIcon;
+        string newPng = Path.Combine(Path.GetDirectoryName(png), "new.png"), gone = "file://" + png;
+        File.WriteAllBytes(newPng, tex.EncodeToPNG());
+        string goneCached = Path.Combine(Application.persistentDataPath, ImageCacher.GetMd5Hash(gone) + ".png");
+        File.WriteAllBytes(goneCached, new Texture2D(60, 50).EncodeToPNG());
+        Harness.Frames(1, () => cacher.SetURL("file://" + newPng, true));   // not cached: the download starts
+        lines = Harness.Frames(3, () => cacher.SetURL(gone, true));
+        Assert.DoesNotContain(lines, l => l.EndsWith("APPLY IMAGE FROM DOWNLOADING"));
+        sprite = cacher.GetComponent<Image>().sprite;
+        var kept = new WWW("file://" + goneCached).texture;
+        Assert.Equal((60, 50, 60, 50), (sprite.texture.width, sprite.texture.height, kept.width, kept.height));
     }
 
     [Fact]

@@ -57,6 +57,8 @@ public class SongTests
             var lines = new[] { "c1[k]", "c[k]", "e[k]", "g[k]" };
             lines[i] = i % 2 == 0 ? "c1.zz[k]" : "zz[k]";
             Assert.False(Parse(Sheet(100, Para(1, 1, "c1[k]", "c[k]"), Para(2, 1, lines))).CheckValidate(), "line " + i);
+            lines[i] = "c1[k],e]k[";   // a score that fails to parse
+            Assert.False(Parse(Sheet(100, Para(1, 1, "c1[k]", "c[k]"), Para(2, 1, lines))).CheckValidate(), "null on line " + i);
         }
         Assert.False(Parse(Sheet(100, Para(1, 1, "c1[k]"))).CheckValidate());             // one line only
         Assert.False(Parse(Sheet(100, Para(1, 1, "c1^e1~g1[k]", "c[k]"))).CheckValidate()); // two kinds of ornament in one node
@@ -126,9 +128,12 @@ public class SongTests
         Assert.Contains(lines, l => l.Contains("Finding lost song"));
         Assert.DoesNotContain(lines, l => l.Contains("failed") || l.Contains("unvalid") || l.Contains("HEHE") || l.Contains("wrong"));
 
-        // A sheet that is not JSON at all, sorted first, is reported and the later sheets are still checked.
+        // A sheet that is not JSON at all and one with a paragraph that is not one, sorted first, are
+        // reported and the later sheets are still checked.
         string bad = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Sheets", "0 not json.json");
+        string badParagraph = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Sheets", "0 null paragraph.json");
         System.IO.File.WriteAllText(bad, "not a sheet");
+        System.IO.File.WriteAllText(badParagraph, "{\"baseBpm\":100,\"musics\":[null]}");
         try
         {
             lines = Harness.Frames(0, () => Singleton<MusicRSManager>.Instance.FindInvalidSong());
@@ -136,8 +141,9 @@ public class SongTests
         finally
         {
             System.IO.File.Delete(bad);
+            System.IO.File.Delete(badParagraph);
         }
-        Assert.Equal(new[] { "Finding invalid song:", "Song failed: 0 not json", "-----------------------" },
+        Assert.Equal(new[] { "Finding invalid song:", "Song failed: 0 not json", "Song failed: 0 null paragraph", "-----------------------" },
             lines.Where(l => !l.Contains("Something wrong, data invalid")).Select(l => l.Substring(12)));
     }
 }

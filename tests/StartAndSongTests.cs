@@ -118,13 +118,17 @@ public class StartAndSongTests : IDisposable
         var menu = Play.Find<TPlaylistMenu>();
         float testAt = Time.time;
         Play.Run("click TPlaylistItem.OnTestClick", "wait 0.1");
-        Assert.NotNull(Play.Find<TPlayPanel>());
+        var panel = Play.Find<TPlayPanel>();
+        var finish = panel.FinishCallback;
+        int finished = 0;
+        panel.FinishCallback = () => { finished++; finish(); };
         Assert.False(menu.MenuPanel.gameObject.activeSelf);
         var played = Notes(Play.Run("wait 28"));
         // blocks fall 112 units a second and sound at the bottom, 640 below where the first starts
         Assert.InRange(played[0].t - testAt, 640 * Beat / 60 - 0.05f, 640 * Beat / 60 + 0.05f);
         OnBeats(played, "c1 #d1 e1 g1 a1 g1", 0, 1, 2, 3, 4, 4.5f);
         Assert.Null(Play.Find<TPlayPanel>());    // the song's end closes the view
+        Assert.Equal(1, finished);               // once, though two end-of-song breakers pass
         Assert.True(menu.MenuPanel.gameObject.activeSelf);
 
         Play.Run("click TPlaylistItem#2.OnListenClick", "wait 0.1");     // the second song
@@ -159,6 +163,10 @@ public class StartAndSongTests : IDisposable
         Play.Run("wait 1.4");
         Assert.Null(Play.Find<GiftEffect>());
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<LevelStarEffect>());
+        Play.Run("wait 0.6");                    // the value is fading out when the next gift comes
+        effects.GenerateGiftEffect(GiftType.DIAMOND, 3, new Vector2(200, 400));
+        Play.Run("wait 0.3");
+        Assert.Equal((1f, 1f), (effects.TheGiftEffectValue.Icon.color.a, effects.TheGiftEffectValue.Value.color.a));
 
         var switcher = Play.Find<Playfield_PlayMode>().BGSwitcher;
         var shown = switcher.GetComponent<SpriteRenderer>().sprite;
