@@ -94,9 +94,10 @@ public class GameUIPromotion : MonoBehaviour, NILanguageSub
         try
         {
             // A missing image or one smaller than 100x100 is rejected, and the current icon stays.
-            if (request.error == null && request.texture != null && request.texture.width >= 100 && request.texture.height >= 100)
+            // Each read of request.texture makes a new texture, so it is read once.
+            Texture2D downloadedTexture = request.error == null ? request.texture : null;
+            if (downloadedTexture != null && downloadedTexture.width >= 100 && downloadedTexture.height >= 100)
             {
-                Texture2D downloadedTexture = request.texture;
                 // Pivot at the centre, 100 pixels per unit.
                 CoreIcon.sprite = Sprite.Create(downloadedTexture, new Rect(0, 0, downloadedTexture.width, downloadedTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
             }
