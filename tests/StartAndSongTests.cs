@@ -119,6 +119,7 @@ public class StartAndSongTests : IDisposable
         float testAt = Time.time;
         Play.Run("click TPlaylistItem.OnTestClick", "wait 0.1");
         var panel = Play.Find<TPlayPanel>();
+        Assert.NotNull(panel);
         var finish = panel.FinishCallback;
         int finished = 0;
         panel.FinishCallback = () => { finished++; finish(); };
