@@ -69,7 +69,7 @@ public class BattleWinOverPanel : MonoBehaviour {
     // there so they outlive this panel's layout.
     Transform panelContainerTrans = GameObject.Find("FR Layer").transform;
     foreach (ParticleSystem p in GoldenEffects) {
-      GameObject oi = (Instantiate(p) as ParticleSystem).gameObject;
+      GameObject oi = Instantiate(p).gameObject;
       oi.transform.SetParent(panelContainerTrans, false);
     }
     Singleton<SoundManager>.Instance.PlaySoundName_Other_Pass1_short();

@@ -74,7 +74,7 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
   private void DoGoldenBuzzEffect() {
     Transform panelContainerTrans = GameObject.Find("FR Layer").transform;
     foreach (ParticleSystem p in GoldenEffects) {
-      GameObject oi = (Instantiate(p) as ParticleSystem).gameObject;
+      GameObject oi = Instantiate(p).gameObject;
       oi.transform.SetParent(panelContainerTrans, false);
     }
   }
@@ -246,13 +246,13 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
 
   // POPUP
   public void ShowLifeShop(bool blur) {
-    GameUIShop g = Instantiate(ShopLifePanel) as GameUIShop;
+    GameUIShop g = Instantiate(ShopLifePanel);
     g.transform.SetParent(PopupContainer.transform, false);
     g.SetupBlur(blur);
   }
 
   public void ShowMusicShop(bool blur) {
-    GameUIShop g = Instantiate(ShopMusicPanel) as GameUIShop;
+    GameUIShop g = Instantiate(ShopMusicPanel);
     g.transform.SetParent(PopupContainer.transform, false);
     g.SetupBlur(blur);
   }
@@ -260,7 +260,7 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
   public void ShowDiamondShop(bool blur) {
     // The diamond shop opens only once IAP is ready; otherwise a loading notice is shown instead.
     if (Singleton<IAPManager>.Instance.IAPAvailable()) {
-      GameUIShop g = Instantiate(ShopDiamondPanel) as GameUIShop;
+      GameUIShop g = Instantiate(ShopDiamondPanel);
       g.transform.SetParent(PopupContainer.transform, false);
       g.SetupBlur(blur);
     } else {
@@ -270,7 +270,7 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
   }
 
   public void ShowLevelPanel(bool blur) {
-    GameUILevel g = Instantiate(LevelPanel) as GameUILevel;
+    GameUILevel g = Instantiate(LevelPanel);
     g.transform.SetParent(PopupContainer.transform, false);
     g.SetupBlur(blur);
   }
@@ -279,7 +279,7 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
   /// Overload without blur setup, leaving the prefab's own setting.
   /// </summary>
   public void ShowLevelPanel() {
-    GameUILevel g = Instantiate(LevelPanel) as GameUILevel;
+    GameUILevel g = Instantiate(LevelPanel);
     g.transform.SetParent(PopupContainer.transform, false);
   }
 }

@@ -137,7 +137,7 @@ public class GameEffect : SingletonMono<GameEffect> {
     // Converts the tap's screen point into this rect's local space using the game camera.
     RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponent<RectTransform>(), screenPos, Playfield.GameCamera, out localPos);
 
-    GiftEffect g = Instantiate(GiftEffectModel) as GiftEffect;
+    GiftEffect g = Instantiate(GiftEffectModel);
     g.transform.SetParent(this.transform, false);
     g.transform.localPosition = localPos;
     g.SetupWithGiftType(giftType);

@@ -100,7 +100,7 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
 	/// </summary>
 	GameObject SetupElement(GameObject targetElement)
 	{
-        GameObject result = GameObject.Instantiate(targetElement) as GameObject;
+        GameObject result = GameObject.Instantiate(targetElement);
         RectTransform resultRectTransform = result.GetComponent<RectTransform>();
         resultRectTransform.SetParent(ScrollContent, false);
 

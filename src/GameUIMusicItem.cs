@@ -442,7 +442,7 @@ public class GameUIMusicItem : InfinityBaseItem, UserDataDelegate
                 Debug.Log("Update Song Item - User Data Changed");
                 // Rebuilds from the table row so the row shows the new unlock, like or video
                 // count.
-                SetupWithSongID((string)value, TargetIndex);
+                SetupWithSongID(songID, TargetIndex);
             }
         }
     }

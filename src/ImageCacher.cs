@@ -109,7 +109,7 @@ public class ImageCacher : MonoBehaviour
 				
 				// Each read of request.texture makes a new texture, so it is read once.
 				Texture2D texture = request.texture;
-				GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0f, 0f, ((float) texture.width), ((float) texture.height)), new Vector2(0.5f,0.5f));
+				GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f,0.5f));
 
 				try
 				{

@@ -34,7 +34,7 @@ public class LevelEffect : MonoBehaviour {
 			float offsetX = (starNumbers - 1) * 70f;
 			float xPos = -offsetX / 2;
 			for (int i = 0; i < starNumbers; ++i) {
-				LevelStarEffect Star = Instantiate (StarModel) as LevelStarEffect;
+				LevelStarEffect Star = Instantiate (StarModel);
 				if (isCrown) {
 					Star.SetupScrown ();
 				} else {

@@ -10,7 +10,7 @@ public class OLBarSlot : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		Score.text = "0".ToString ();
+		Score.text = "0";
 		X.gameObject.SetActive (false);
 	}
 	

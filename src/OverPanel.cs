@@ -371,14 +371,14 @@ public class OverPanel : SingletonMono<OverPanel>
 
     public void ShowLifeShop(bool blur)
     {
-        GameUIShop panel = Instantiate(ShopLifePanel) as GameUIShop;
+        GameUIShop panel = Instantiate(ShopLifePanel);
         panel.transform.SetParent(PopupContainer.transform, false);
         panel.SetupBlur(blur);
     }
 
     public void ShowMusicShop(bool blur)
     {
-        GameUIShop panel = Instantiate(ShopMusicPanel) as GameUIShop;
+        GameUIShop panel = Instantiate(ShopMusicPanel);
         panel.transform.SetParent(PopupContainer.transform, false);
         panel.SetupBlur(blur);
     }
@@ -390,7 +390,7 @@ public class OverPanel : SingletonMono<OverPanel>
     {
         if (Singleton<IAPManager>.Instance.IAPAvailable())
         {
-            GameUIShop panel = Instantiate(ShopDiamondPanel) as GameUIShop;
+            GameUIShop panel = Instantiate(ShopDiamondPanel);
             panel.transform.SetParent(PopupContainer.transform, false);
             panel.SetupBlur(blur);
         }

@@ -123,7 +123,7 @@ public class Playfield : SingletonMono<Playfield>
                 }
 
                 if (node.GetType () == typeof(PianoStartTile)) {
-                    ((PianoStartTile)node).SetUserInteractive (true);
+                    node.SetUserInteractive (true);
                 }
             }
 
@@ -829,7 +829,7 @@ public class Playfield : SingletonMono<Playfield>
             foreach (var gscore in paragraph.Nodes) {
                 // The last-node test compares references, so an equal but different node earlier
                 // in the section is not marked last.
-                ScheduleTile (gscore, paragraph.BaseBeats, generatingPeriod, (object)gscore == (object)lastGScore);
+                ScheduleTile (gscore, paragraph.BaseBeats, generatingPeriod, gscore == lastGScore);
                     
                 generatingPeriod += gscore.MainScore.Length / paragraph.BaseBeats;
             }

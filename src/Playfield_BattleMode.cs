@@ -218,19 +218,19 @@ public class Playfield_BattleMode : Playfield {
 				x.SetUserInteractive(false);
 			}
 			if (x.GetType() == typeof(PianoStartTile)) {
-				((PianoStartTile)x).SetUserInteractive(false);
+				x.SetUserInteractive(false);
 			}
 			if (x.GetType() == typeof(PianoSoundTileShort)) {
-				((PianoSoundTileShort)x).SetUserInteractive(false);
+				x.SetUserInteractive(false);
 			}
 			if (x.GetType() == typeof(PianoSoundTileDouble)) {
-				((PianoSoundTileDouble)x).SetUserInteractive(false);
+				x.SetUserInteractive(false);
 			}
 			if (x.GetType() == typeof(PianoSoundTileLong)) {
 				// Long tiles are only stopped when held, so a held long tile ends cleanly when the
 				// game is forced over.
 				if (((PianoSoundTileLong)x).IsPressing) {
-					((PianoSoundTileLong)x).SetUserInteractive(false);
+					x.SetUserInteractive(false);
 					((PianoSoundTileLong)x).StopPressing(true);
 				}
 			}

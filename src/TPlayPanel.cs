@@ -270,7 +270,7 @@ public class TPlayPanel : SingletonMono<Playfield>
 				// Copy so each callback keeps its own subscore rather than a shared loop variable.
 				GSubScore tempscore = subscore;
 				DG.Tweening.Sequence delaySequence = DOTween.Sequence();
-				delaySequence.AppendInterval((float) tempscore.Delay *
+				delaySequence.AppendInterval(tempscore.Delay *
 				                             CurrentSong.BeatBaseTime / ScrollDownSpeedScale);
 				delaySequence.AppendCallback(() =>
 				{
