@@ -14,14 +14,14 @@ public class BattleWinOverPanel : MonoBehaviour {
     GetComponent<Image>().color = new Color(0, 0, 0, 0);
     Sequence showSeq = DOTween.Sequence();
     showSeq.Append(GetComponent<Image>().DOFade(0.75f, 0.8f).SetEase(Ease.Linear));
-    int i = 1;
+    int dir = 1;
     if (Items != null && Items.Length > 0) {
       foreach (RectTransform r in Items) {
         if (r == null) continue;
         // Items alternate sides off screen: the first moves 800 left, the second 800 right, and so
         // on, so they can slide in from both edges.
-        r.anchoredPosition += (Vector2.left * 800) * i;
-        i *= -1;
+        r.anchoredPosition += (Vector2.left * 800) * dir;
+        dir *= -1;
       }
     }
 
@@ -42,17 +42,15 @@ public class BattleWinOverPanel : MonoBehaviour {
   }
 
   private void DoAnim(UnityAction callback) {
-    int i = 0;
-    int b = 1;
+    int dir = 1;
     if (Items != null && Items.Length > 0) {
       foreach (RectTransform r in Items) {
         if (r == null) continue;
         // Shifts each item a second time by the same alternating 800 offset on top of Start's,
         // then tweens x back to 0, keeping y.
-        r.anchoredPosition += (Vector2.left * 800) * b;
+        r.anchoredPosition += (Vector2.left * 800) * dir;
         r.DOAnchorPos(new Vector2(0, r.anchoredPosition.y), OPEN_ANIM_TIME).SetEase(Ease.OutQuad);
-        b *= -1;
-        i++;
+        dir *= -1;
       }
     }
 

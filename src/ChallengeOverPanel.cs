@@ -119,16 +119,14 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
   }
 
   private void DoAnim(UnityAction callback) {
-    int i = 0;
-    int b = 1;
+    int dir = 1;
     if (Items != null && Items.Length > 0) {
       foreach (RectTransform r in Items) {
         if (r == null) continue;
         // Same alternating 800-unit offset and tween back to x 0 as the battle panel, over 0.4 s.
-        r.anchoredPosition += (Vector2.left * 800) * b;
+        r.anchoredPosition += (Vector2.left * 800) * dir;
         r.DOAnchorPos(new Vector2(0, r.anchoredPosition.y), OPEN_ANIM_TIME).SetEase(Ease.OutQuad);
-        b *= -1;
-        i++;
+        dir *= -1;
       }
     }
 

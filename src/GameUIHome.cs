@@ -190,13 +190,7 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
         // order before the follow links are rebuilt.
         SetupElements.Sort((GameObject X, GameObject Y) =>
         {
-            int Order = -1;
-            
-            Vector2 _X = X.GetComponent<RectTransform>().anchoredPosition;
-            
-            int _COMP = Order * _X.y.CompareTo(Y.GetComponent<RectTransform>().anchoredPosition.y);
-            
-            return _COMP;
+            return -1 * X.GetComponent<RectTransform>().anchoredPosition.y.CompareTo(Y.GetComponent<RectTransform>().anchoredPosition.y);
         }
         );
         // . New sorting.
@@ -231,11 +225,10 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
 		// Promotions.
 		if(InhouseSDK.Instance.IsUserMode)
 		{
-			PromotionInfo _PP = InhouseSDK.Instance.SavedPromotionInfo;
-			if(_PP != null && _PP.IsAvailable)
+			PromotionInfo promotionInfo = InhouseSDK.Instance.SavedPromotionInfo;
+			if(promotionInfo != null && promotionInfo.IsAvailable)
 			{
-				GameUIPromotion _TEMP = SetupElement(GameUIPromotionModel.gameObject).GetComponent<GameUIPromotion>();
-                _TEMP.SetupWithPromotionInfo(_PP, false);
+				SetupElement(GameUIPromotionModel.gameObject).GetComponent<GameUIPromotion>().SetupWithPromotionInfo(promotionInfo, false);
 			}
 		}
 

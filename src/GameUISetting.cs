@@ -147,8 +147,7 @@ public class GameUISetting : MonoBehaviour, UserDataDelegate, SoundManagerDelega
         // top to bottom is kept. For example, y values 0, -120 and -240 stay in that order.
         children.Sort(delegate (GameObject X, GameObject Y)
         {
-            int mymode = -1;
-            return mymode * X.GetComponent<RectTransform>().anchoredPosition.y.CompareTo(Y.GetComponent<RectTransform>().anchoredPosition.y);
+            return -1 * X.GetComponent<RectTransform>().anchoredPosition.y.CompareTo(Y.GetComponent<RectTransform>().anchoredPosition.y);
         });
         
 
@@ -170,9 +169,7 @@ public class GameUISetting : MonoBehaviour, UserDataDelegate, SoundManagerDelega
     #region SoundManagerDelegate
     public void OnSoundChanged()
     {
-        SoundManager m = Singleton<SoundManager>.Instance;
-
-        if (m.SoundMuted)
+        if (Singleton<SoundManager>.Instance.SoundMuted)
         {
             SoundOnRegion.gameObject.SetActive(false);
             SoundOffRegion.gameObject.SetActive(true);

@@ -23,8 +23,7 @@ public class MusicRSManager : Singleton<MusicRSManager>
 
     public Song ParsedSongByTextAsset(TextAsset songData)
     {
-        Song song = SongParser.ParseSong(songData);
-        return song;
+        return SongParser.ParseSong(songData);
     }
     #endregion
 

@@ -69,8 +69,7 @@ public class OLUserManager : Singleton<OLUserManager> {
 	{
 		// The exclusive upper bound covers every index of the list.
 		int rId = Random.Range(0, OLUserRealData.Length);
-		var str = OLUserRealData[rId];
-		return OLUser.ParseFromStringData(str);
+		return OLUser.ParseFromStringData(OLUserRealData[rId]);
 	}
 
 	/// <summary>

@@ -245,7 +245,6 @@ public class OverPanel : SingletonMono<OverPanel>
     /// </summary>
     private void DoAnim(UnityEngine.Events.UnityAction callback = null)
     {
-        int leftOffset = 0;
         int right = 1;
         if (Items != null && Items.Length > 0)
         {
@@ -257,7 +256,6 @@ public class OverPanel : SingletonMono<OverPanel>
                 rTran.anchoredPosition = rTran.anchoredPosition + Vector2.left * 800 * right;
                 rTran.DOAnchorPos(new Vector2(0, rTran.anchoredPosition.y), OPEN_ANIM_TIME).SetEase(Ease.OutQuad);
                 right *= -1;
-                leftOffset++;
             }
         }
 

@@ -55,13 +55,12 @@ public class PianoSoundTile : PianoTile {
     /// </summary>
     public bool IsEmptyNode()
     {
-        bool IsEmpty = true;
         if (!SongParser.IsEmptySound(SongScore.MainScore.CoreNode))
             return false;
         foreach (GSubScore subScore in SongScore.SubScores)
             if (!SongParser.IsEmptySound(subScore.Score.CoreNode))
                 return false;
-        return IsEmpty;
+        return true;
     }
 
     public virtual void Active()

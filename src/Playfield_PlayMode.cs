@@ -98,9 +98,8 @@ public class Playfield_PlayMode : Playfield {
 	protected override void UpdateSpeed() {
 		// Eases the current scale toward the target by a fraction per frame rather than jumping to
 		// it.
-		float speedAlpha = Mathf.Lerp(ScrollDownSpeedScale,
-			ScrollDownTargetSpeedScale, Constant.SCALE_DELTA_CHANGE * Time.deltaTime);
-		SetupSpeedScale(speedAlpha);
+		SetupSpeedScale(Mathf.Lerp(ScrollDownSpeedScale,
+			ScrollDownTargetSpeedScale, Constant.SCALE_DELTA_CHANGE * Time.deltaTime));
 	}
 
 	protected override void UpdateUI() {

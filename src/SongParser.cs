@@ -55,8 +55,7 @@ public class SongParser
     {
         Debug.Log("Now begin encrypt");
         _ENCRYPTED = true;
-        var Data = Resources.Load<TextAsset>("Private/ENCRYPT");
-        var DATA = Data.ToString().Split(' ');
+        var DATA = Resources.Load<TextAsset>("Private/ENCRYPT").ToString().Split(' ');
         EMPTY_CHAR_A = DATA[0][0];
         EMPTY_CHAR_B = DATA[1][0];
         EMPTY_CHAR_C = DATA[2][0];
@@ -216,8 +215,7 @@ public class SongParser
             return null;
         }
         // JSON.Parse runs on the cleaned text, so bracket markers never reach the Song data.
-        var currentSong = Song.ParsedFromData(JSON.Parse(ResampleSongData(songSource.text)));
-        return currentSong;
+        return Song.ParsedFromData(JSON.Parse(ResampleSongData(songSource.text)));
     }
 
     public static Song ParseSong(string songName)
@@ -240,10 +238,9 @@ public class SongParser
     /// </summary>
     public static bool IsEmptySound(string sound)
     {
-        var emptyCharacter = AVAILABLE_EMPTY_LETTERS;
-        foreach (var regex in sound)
+        foreach (var letter in sound)
         {
-            if (!emptyCharacter.Contains(regex.ToString())) return false;
+            if (!AVAILABLE_EMPTY_LETTERS.Contains(letter.ToString())) return false;
         }
         return true;
     }
