@@ -67,8 +67,8 @@ public class BattleWinOverPanel : MonoBehaviour {
     // there so they outlive this panel's layout.
     Transform panelContainerTrans = GameObject.Find("FR Layer").transform;
     foreach (ParticleSystem p in GoldenEffects) {
-      GameObject oi = Instantiate(p).gameObject;
-      oi.transform.SetParent(panelContainerTrans, false);
+      GameObject effect = Instantiate(p).gameObject;
+      effect.transform.SetParent(panelContainerTrans, false);
     }
     Singleton<SoundManager>.Instance.PlaySoundName_Other_Pass1_short();
   }

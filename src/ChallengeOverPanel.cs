@@ -74,8 +74,8 @@ public class ChallengeOverPanel : SingletonMono<ChallengeOverPanel> {
   private void DoGoldenBuzzEffect() {
     Transform panelContainerTrans = GameObject.Find("FR Layer").transform;
     foreach (ParticleSystem p in GoldenEffects) {
-      GameObject oi = Instantiate(p).gameObject;
-      oi.transform.SetParent(panelContainerTrans, false);
+      GameObject effect = Instantiate(p).gameObject;
+      effect.transform.SetParent(panelContainerTrans, false);
     }
   }
 

@@ -111,12 +111,12 @@ public class FBGraph : MonoBehaviour
 
 				// The URL is nested as picture.data.url. A missing level skips the lookups below
 				// it.
-				IDictionary<string,object> pictureDataObj;
+				IDictionary<string,object> pictureObj;
 				IDictionary<string,object> dataObj = null;
-				Facebook.Unity.Utilities.TryGetValue(friendObject, "picture", out pictureDataObj);
+				Facebook.Unity.Utilities.TryGetValue(friendObject, "picture", out pictureObj);
 
-				if(pictureDataObj != null)
-					Facebook.Unity.Utilities.TryGetValue(pictureDataObj, "data", out dataObj);
+				if(pictureObj != null)
+					Facebook.Unity.Utilities.TryGetValue(pictureObj, "data", out dataObj);
 
 				string pictureURL = string.Empty;
 				if(dataObj != null)

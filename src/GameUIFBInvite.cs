@@ -65,13 +65,13 @@ public class GameUIFBInvite : MonoBehaviour
                     // Caps the invite list at FB_INVITING_MAX randomly chosen friends.
                     var randomSelectedFriends = GMath.RandomSelectedFBUserFromList(invitableFriends, FBConstant.FB_INVITING_MAX);
 
-                    var string_array = new List<string>();
+                    var friendIDs = new List<string>();
                     foreach(var friend in randomSelectedFriends)
                     {
-                        string_array.Add(friend.ID);
+                        friendIDs.Add(friend.ID);
                     }
 
-                    FB.AppRequest(Singleton<NLANG>.Instance.GetString("Play piano with me"), string_array, null, null, null, null, null, delegate (IAppRequestResult result) {
+                    FB.AppRequest(Singleton<NLANG>.Instance.GetString("Play piano with me"), friendIDs, null, null, null, null, null, delegate (IAppRequestResult result) {
                         if (!string.IsNullOrEmpty (result.Error)) 
                         {
                             Debug.Log ("Inviting friends failed");

@@ -34,10 +34,10 @@ public class GameUIFollowItem : MonoBehaviour
 	{
         if (TargetNode != null)
         {
-            Vector2 _Cor_SET = new Vector2(0, TargetNode.GetComponent<RectTransform>().anchoredPosition.y - Padding - TargetNode.GetComponent<RectTransform>().rect.height);
+            Vector2 targetPosition = new Vector2(0, TargetNode.GetComponent<RectTransform>().anchoredPosition.y - Padding - TargetNode.GetComponent<RectTransform>().rect.height);
             // Each frame moves FOLLOW_ITEM_SPEED × deltaTime of the remaining distance. Lerp
             // clamps t, so a factor of 1 or more snaps the item into place.
-            GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(GetComponent<RectTransform>().anchoredPosition, _Cor_SET, Constant.FOLLOW_ITEM_SPEED * Time.deltaTime);
+            GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(GetComponent<RectTransform>().anchoredPosition, targetPosition, Constant.FOLLOW_ITEM_SPEED * Time.deltaTime);
         }
 	}
 

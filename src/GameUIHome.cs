@@ -122,19 +122,19 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
     public void RemoveVipService()
     {
         // If more than one card matches, the last one found is removed.
-        GameObject _TN = null;
+        GameObject vipServiceCard = null;
         foreach (GameObject element in SetupElements)
         {
             if (element.GetComponent<GameUIVipService>())
             {
-                _TN = element;
+                vipServiceCard = element;
             }
         }
 
-        if (_TN)
+        if (vipServiceCard)
         {
-            SetupElements.Remove(_TN);
-            GameObject.Destroy(_TN);
+            SetupElements.Remove(vipServiceCard);
+            GameObject.Destroy(vipServiceCard);
             
             // false lets the remaining cards ease up into the gap instead of jumping.
             Resort(false);
@@ -143,19 +143,19 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
 
 	public void RemoveDailyReward()
     {
-        GameObject _TN = null;
+        GameObject dailyRewardCard = null;
         foreach (GameObject element in SetupElements)
         {
             if (element.GetComponent<GameUIAwardToday>())
             {
-                _TN = element;
+                dailyRewardCard = element;
             }
         }
 
-        if (_TN)
+        if (dailyRewardCard)
         {
-            SetupElements.Remove(_TN);
-            GameObject.Destroy(_TN);
+            SetupElements.Remove(dailyRewardCard);
+            GameObject.Destroy(dailyRewardCard);
             
             Resort(false);
         }
@@ -163,19 +163,19 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
 
     public void RemoveRateUs()
     {
-        GameObject _TN = null;
+        GameObject rateUsCard = null;
         foreach (GameObject element in SetupElements)
         {
             if (element.GetComponent<GameUIRateUs>())
             {
-                _TN = element;
+                rateUsCard = element;
             }
         }
 
-        if (_TN)
+        if (rateUsCard)
         {
-            SetupElements.Remove(_TN);
-            GameObject.Destroy(_TN);
+            SetupElements.Remove(rateUsCard);
+            GameObject.Destroy(rateUsCard);
             
             Resort(false);
         }

@@ -69,8 +69,8 @@ public class ImageCacher : MonoBehaviour
 			return;
 		}
 
-		WWW text = new WWW(URL);
-		StartCoroutine(DownloadImageStuff(text));
+		WWW request = new WWW(URL);
+		StartCoroutine(DownloadImageStuff(request));
 	}
 
 	private void TryToLoadFromCache()

@@ -171,7 +171,7 @@ public class OverPanel : SingletonMono<OverPanel>
             for (int i = 1; i <= starNumbers; ++i)
             {
                 // Looked up outside the callback so that each delegate keeps its own star's Core.
-                Transform temp = Stars[(i - 1)].transform.FindChild("Core");
+                Transform starCore = Stars[(i - 1)].transform.FindChild("Core");
                 seq.AppendInterval(STAR_ANIM_REST);
                 seq.AppendCallback(delegate ()
                 {
@@ -182,13 +182,13 @@ public class OverPanel : SingletonMono<OverPanel>
 
 					// Moves the star's world position into FR Layer space and sets z to 0, so the
 					// particle shows on that layer's plane.
-					Vector3 effectPos = FRLayer.InverseTransformPoint (temp.transform.position);
+					Vector3 effectPos = FRLayer.InverseTransformPoint (starCore.transform.position);
 					effectPos = new Vector3 (effectPos.x, effectPos.y, 0);
-					GameObject bef = Instantiate (BumpEffect).gameObject;
-					bef.transform.SetParent (FRLayer);
-					bef.transform.localPosition = effectPos;
+					GameObject bumpEffect = Instantiate (BumpEffect).gameObject;
+					bumpEffect.transform.SetParent (FRLayer);
+					bumpEffect.transform.localPosition = effectPos;
             });
-                seq.Append(temp.DOScale(1f, STAR_ANIM_TIME).SetEase(Ease.OutQuad));
+                seq.Append(starCore.DOScale(1f, STAR_ANIM_TIME).SetEase(Ease.OutQuad));
             }
             seq.AppendCallback(delegate ()
             {
@@ -206,8 +206,8 @@ public class OverPanel : SingletonMono<OverPanel>
 	private void DoGoldenBuzzEffect(){
 		Transform FRLayer = GameObject.Find ("FR Layer").transform;
 		foreach (ParticleSystem ps in GoldenEffects) {
-			GameObject inInstance = Instantiate (ps).gameObject;
-			inInstance.transform.SetParent (FRLayer, false);
+			GameObject effect = Instantiate (ps).gameObject;
+			effect.transform.SetParent (FRLayer, false);
 		}
 	}
 

@@ -117,17 +117,17 @@ public class SongParser
     /// Each symbol halves the one before, from 8 down to 0.125, and the last rest symbol is worth
     /// 0. An unknown char gives float.MaxValue, which swamps any sum that includes it.
     /// </summary>
-    public static float EmptyLengthByAlphaChar(char str)
+    public static float EmptyLengthByAlphaChar(char symbol)
     {
-        if (str == EMPTY_CHAR_A) return 8;
-        else if (str == EMPTY_CHAR_B) return 4;
-        else if (str == EMPTY_CHAR_C) return 2;
-        else if (str == EMPTY_CHAR_D) return 1;
-        else if (str == EMPTY_CHAR_E) return 0.5f;
-        else if (str == EMPTY_CHAR_F) return 0.25f;
-        else if (str == EMPTY_CHAR_G) return 0.125f;
-        else if (str == EMPTY_CHAR_H) return 0f;
-        Debug.Log("EmptyLengthByAlphaChar: Something wrong, not regconized character " + str);
+        if (symbol == EMPTY_CHAR_A) return 8;
+        else if (symbol == EMPTY_CHAR_B) return 4;
+        else if (symbol == EMPTY_CHAR_C) return 2;
+        else if (symbol == EMPTY_CHAR_D) return 1;
+        else if (symbol == EMPTY_CHAR_E) return 0.5f;
+        else if (symbol == EMPTY_CHAR_F) return 0.25f;
+        else if (symbol == EMPTY_CHAR_G) return 0.125f;
+        else if (symbol == EMPTY_CHAR_H) return 0f;
+        Debug.Log("EmptyLengthByAlphaChar: Something wrong, not regconized character " + symbol);
         return float.MaxValue;
     }
 
@@ -135,17 +135,17 @@ public class SongParser
     /// Same halving scale as rests, except the last symbol is 0.075 and not 0. An unknown char
     /// gives float.MaxValue.
     /// </summary>
-    public static float NodeLengthByAlphaChar(char str)
+    public static float NodeLengthByAlphaChar(char symbol)
     {
-        if (str == LENGTH_CHAR_A) return 8;
-        else if (str == LENGTH_CHAR_B) return 4;
-        else if (str == LENGTH_CHAR_C) return 2;
-        else if (str == LENGTH_CHAR_D) return 1;
-        else if (str == LENGTH_CHAR_E) return 0.5f;
-        else if (str == LENGTH_CHAR_F) return 0.25f;
-        else if (str == LENGTH_CHAR_G) return 0.125f;
-        else if (str == LENGTH_CHAR_H) return 0.075f;
-        Debug.LogWarning("NodeLengthByAlphaChar: Something wrong, not regconized character " + str);
+        if (symbol == LENGTH_CHAR_A) return 8;
+        else if (symbol == LENGTH_CHAR_B) return 4;
+        else if (symbol == LENGTH_CHAR_C) return 2;
+        else if (symbol == LENGTH_CHAR_D) return 1;
+        else if (symbol == LENGTH_CHAR_E) return 0.5f;
+        else if (symbol == LENGTH_CHAR_F) return 0.25f;
+        else if (symbol == LENGTH_CHAR_G) return 0.125f;
+        else if (symbol == LENGTH_CHAR_H) return 0.075f;
+        Debug.LogWarning("NodeLengthByAlphaChar: Something wrong, not regconized character " + symbol);
         return float.MaxValue;
     }
 
@@ -412,7 +412,7 @@ public class SongParser
         }
     }
 
-    public static void PlayComplexNode(string score, float length, float bpm, bool main, float speedScale)
+    public static void PlayComplexNode(string score, float length, float beatBaseTime, bool main, float speedScale)
     {
         score = score.Replace("(", string.Empty);
         score = score.Replace(")", string.Empty);
@@ -422,100 +422,100 @@ public class SongParser
             var subScores = score.Split(charSplit);
             // The sequence id lets every pending ornament callback be killed together by tag when
             // a song stops.
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             foreach (var s in subScores)
             {
                 // Copy the loop value so each callback plays its own part.
                 var temp = s;
-                duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                // Each part waits length*bpm/4, scaled down by speedScale. Example: length 1, bpm
-                // 0.5, speed 1 gives 0.125 s. B and E use /8 and C uses /16, so their parts come
-                // faster.
-                duration.AppendInterval(length * bpm / 4 / speedScale);
+                sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                // Each part waits length*beatBaseTime/4, scaled down by speedScale. Example: length
+                // 1, beatBaseTime 0.5, speed 1 gives 0.125 s. B and E use /8 and C uses /16, so
+                // their parts come faster.
+                sequence.AppendInterval(length * beatBaseTime / 4 / speedScale);
             }
         }
         else if (score.Contains(COMPLEX_STRI_D))
         {
             var charSplit = new char[] { COMPLEX_CHAR_D };
             var subScores = score.Split(charSplit);
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             foreach (var s in subScores)
             {
                 var temp = s;
-                duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                duration.AppendInterval(length * bpm / 4 / speedScale);
+                sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                sequence.AppendInterval(length * beatBaseTime / 4 / speedScale);
             }
         }
         else if (score.Contains(COMPLEX_STRI_B))
         {
             var charSplit = new char[] { COMPLEX_CHAR_B };
             var subScores = score.Split(charSplit);
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             foreach (var s in subScores)
             {
                 var temp = s;
-                duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                duration.AppendInterval(length * bpm / 8 / speedScale);
+                sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                sequence.AppendInterval(length * beatBaseTime / 8 / speedScale);
             }
         }
         else if (score.Contains(COMPLEX_STRI_C))
         {
             var charSplit = new char[] { COMPLEX_CHAR_C };
             var subScores = score.Split(charSplit);
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             foreach (var s in subScores)
             {
                 var temp = s;
-                duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                duration.AppendInterval(length * bpm / 16 / speedScale);
+                sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                sequence.AppendInterval(length * beatBaseTime / 16 / speedScale);
             }
         }
         else if (score.Contains(COMPLEX_STRI_E))
         {
             var charSplit = new char[] { COMPLEX_CHAR_E };
             var subScores = score.Split(charSplit);
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             foreach (var s in subScores)
             {
                 var temp = s;
-                duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                duration.AppendInterval(length * bpm / 8 / speedScale);
+                sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                sequence.AppendInterval(length * beatBaseTime / 8 / speedScale);
             }
         }
         else if (score.Contains(COMPLEX_STRI_F))
         {
-            // F and G repeat the whole pattern. Example: length 1, bpm 0.5 gives stride 0.125 and
-            // 1/0.125/2 = 4 passes, each step lasting 0.0625/speedScale. A fractional count rounds
-            // up, because i < 3.5 still runs i = 3.
-            var stride = bpm / 4f;
+            // F and G repeat the whole pattern. Example: length 1, beatBaseTime 0.5 gives stride
+            // 0.125 and 1/0.125/2 = 4 passes, each step lasting 0.0625/speedScale. A fractional
+            // count rounds up, because i < 3.5 still runs i = 3.
+            var stride = beatBaseTime / 4f;
             var milestoneForAQuater = length / stride / 2;
             var charSplit = new char[] { COMPLEX_CHAR_F };
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             for (int i = 0; i < milestoneForAQuater; i++)
             {
                 var subScores = score.Split(charSplit);
                 foreach (var s in subScores)
                 {
                     var temp = s;
-                    duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                    duration.AppendInterval(stride / 2 / speedScale);
+                    sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                    sequence.AppendInterval(stride / 2 / speedScale);
                 }
             }
         }
         else if (score.Contains(COMPLEX_STRI_G))
         {
-            var stride = bpm / 4f;
+            var stride = beatBaseTime / 4f;
             var milestoneForAQuater = length / stride / 2;
             var charSplit = new char[] { COMPLEX_CHAR_G };
-            var duration = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
+            var sequence = DOTween.Sequence().SetId(Constant.ACTION_TAG_PLAYING_SONG);
             for (int i = 0; i < milestoneForAQuater; i++)
             {
                 var subScores = score.Split(charSplit);
                 foreach (var s in subScores)
                 {
                     var temp = s;
-                    duration.AppendCallback(() => { PlaySimpleNode(temp, main); });
-                    duration.AppendInterval(stride / 2 / speedScale);
+                    sequence.AppendCallback(() => { PlaySimpleNode(temp, main); });
+                    sequence.AppendInterval(stride / 2 / speedScale);
                 }
             }
         }
@@ -524,11 +524,11 @@ public class SongParser
     /// <summary>
     /// Picks the ornament path when any separator is present; otherwise plays immediately.
     /// </summary>
-    public static void PlayScoreNode(string score, float length, float bpm, bool main, float speedScale)
+    public static void PlayScoreNode(string score, float length, float beatBaseTime, bool main, float speedScale)
     {
         if (score.Contains(COMPLEX_STRI_A) || score.Contains(COMPLEX_STRI_B) || score.Contains(COMPLEX_STRI_C) || score.Contains(COMPLEX_STRI_D) || score.Contains(COMPLEX_STRI_E) || score.Contains(COMPLEX_STRI_F) || score.Contains(COMPLEX_STRI_G))
         {
-            PlayComplexNode(score, length, bpm, main, speedScale);
+            PlayComplexNode(score, length, beatBaseTime, main, speedScale);
         }
         else
         {
