@@ -54,7 +54,7 @@ public class GiftEffectValue : MonoBehaviour {
     Sequence seq = DOTween.Sequence().SetId(this);
     // Pops to 1.4 and back, holds 20 base durations, fades over 2, then hides the object; it stays
     // hidden until the next Bump.
-    seq.Append(transform.DOScale(1.4f, Constant.TOP_LABEL_BASE_SPEED));
+    seq.Append(transform.DOScale(Constant.TOP_LABEL_BIG_BUMP_SCALE, Constant.TOP_LABEL_BASE_SPEED));
     seq.Append(transform.DOScale(1f, Constant.TOP_LABEL_BASE_SPEED));
     seq.AppendInterval(Constant.TOP_LABEL_BASE_SPEED * 20);
     seq.AppendCallback(() => {

@@ -31,7 +31,7 @@ public class LevelEffect : MonoBehaviour {
 
 		if (starNumbers > 0) {
 			// Centres the row on the parent: three stars span 140, so they sit at -70, 0 and 70.
-			float offsetX = (starNumbers - 1) * 70f;
+			float offsetX = (starNumbers - 1) * STAR_PADDING;
 			float xPos = -offsetX / 2;
 			for (int i = 0; i < starNumbers; ++i) {
 				LevelStarEffect Star = Instantiate (StarModel);

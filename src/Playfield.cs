@@ -550,7 +550,7 @@ public class Playfield : SingletonMono<Playfield>
 
     /// <summary>
     /// The checks run in sequence, each with a fresh roll: diamond, then music (split 51/49
-    /// small/big), then life, then RANDOM. If all of them miss, one of the enum values 2, 3 or 4 is
+    /// small/big), then life, then RANDOM. If all of them miss, one of MUSIC_BIG, LIFE or DIAMOND is
     /// taken.
     /// </summary>
     protected GiftType RandomGiftType ()
@@ -576,9 +576,9 @@ public class Playfield : SingletonMono<Playfield>
         }
 
         List<int> possibleRandom = new List<int> () {
-            2,
-            3,
-            4
+            (int)GiftType.MUSIC_BIG,
+            (int)GiftType.LIFE,
+            (int)GiftType.DIAMOND
         };
 
         return (GiftType)GMath.RandomSelectedIntFromList (possibleRandom, 1) [0];
@@ -607,9 +607,9 @@ public class Playfield : SingletonMono<Playfield>
         }
 
         List<int> possibleRandom = new List<int> () {
-            2,
-            3,
-            4
+            (int)GiftType.MUSIC_BIG,
+            (int)GiftType.LIFE,
+            (int)GiftType.DIAMOND
         };
 
         return (GiftType)GMath.RandomSelectedIntFromList (possibleRandom, 1) [0];

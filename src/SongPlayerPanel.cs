@@ -151,7 +151,7 @@ public class SongPlayerPanel : MonoBehaviour {
 
 		// A second replay click replaces the pending wait instead of queuing another.
 		StopAllCoroutines();
-		StartCoroutine(WaitAndPlay(1f));
+		StartCoroutine(WaitAndPlay(DELAY_BEFORE_SONG));
 	}
 
 	IEnumerator WaitAndPlay(float seconds)
