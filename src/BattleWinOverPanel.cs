@@ -80,7 +80,7 @@ public class BattleWinOverPanel : MonoBehaviour {
 
     Sequence seq = DOTween.Sequence();
     seq.AppendCallback(() => {
-      // Reward equals the per-battle diamond cost times the maximum users, e.g. 5 × 4 = 20.
+      // Reward equals the per-battle diamond cost times the maximum users, e.g. 2 × 4 = 8.
       Singleton<UserDataManager>.Instance.UserChangeDiamond(Constant.DIAMOND_COST_PER_ONLINE_BATTLE * Constant.ONLINE_MAX_USERS);
       Singleton<SoundManager>.Instance.PlaySoundName_Other_Diamond();
     });

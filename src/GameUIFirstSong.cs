@@ -117,7 +117,7 @@ public class GameUIFirstSong : MonoBehaviour
     /// </summary>
     public void OnPlayClick()
     {
-        // . Play Mode.
+        // Play Mode.
         StopAllCoroutines();
         if (CurrentSong != null)
             CurrentSong.Stop();

@@ -193,7 +193,7 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
             return -1 * X.GetComponent<RectTransform>().anchoredPosition.y.CompareTo(Y.GetComponent<RectTransform>().anchoredPosition.y);
         }
         );
-        // . New sorting.
+        // New sorting.
         
         for (int index = 0; index < SetupElements.Count; index++)
         {
@@ -317,11 +317,11 @@ public class GameUIHome : MonoBehaviour, UserDataDelegate
 		// Only upward scrolling counts. Negative (pulled-down) offsets are treated as 0.
 		float _dy = Mathf.Clamp(ScrollContent.localPosition.y, 0, Mathf.Infinity);
 
-		// . Move title upward.
+		// Move title upward.
 		float _titleOffsetY = Mathf.Clamp(-_dy, -Title.rect.height, 0);
 		Title.anchoredPosition = new Vector2(0, _titleOffsetY);
 
-        // . Update Effect.
+        // Update Effect.
         float _percentange = Mathf.Abs(_titleOffsetY) / Title.rect.height;
         UpdateScrollEffect(_percentange);
 	}
